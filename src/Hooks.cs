@@ -28,7 +28,22 @@ internal class Hooks
 
     public static void Unapply()
     {
+        // system hooks
+        On.RainWorld.OnModsInit -= RainWorldOnModsInitHook;
+        On.SaveState.SessionEnded -= SaveStateSessionEndedHook;
+        On.RainWorldGame.RestartGame -= RainWorldGameRestartGameHook;
+        On.RainWorldGame.Update -= RainWorldGameUpdateHook;
 
+        // execution hooks
+        On.Player.CanBeSwallowed -= PlayerCanBeSwallowedHook;
+        On.SLOracleBehaviorHasMark.MoonConversation.AddEvents -= SLOracleBehaviorHasMarkMoonConversationAddEventsHook;
+        On.SLOracleBehaviorHasMark.TypeOfMiscItem -= SLOracleBehaviorHasMarkTypeOfMiscItemHook;
+        On.ScavengerTreasury.ctor -= ScavengerTreasuryCtorHook;
+        On.SocialEventRecognizer.WeaponAttack -= SocialEventRecognizerWeaponAttackHook;
+        On.LizardAI.LizardPlayerRelationChange -= LizardAILizardPlayerRelationChangeHook;
+
+        // patch hooks
+        On.AbstractPhysicalObject.Realize -= AbstractPhysicalObjectRealizeHook;
     }
     #region system
     /// <summary>
