@@ -31,6 +31,19 @@ sealed class Pokeball : Weapon
         waterFriction = 0.92f;
         buoyancy = 1.1f;
         canBeHitByWeapons = true;
+
+        // Below zero means no capture, release or wobble is running.
+        captureCounter = -1;
+        acceptCounter = -1;
+        // Longer than the 10-tick ramps of the transfer light at each end.
+        captureTicks = 40;
+        acceptTicksMin = 100;
+        acceptTicksMax = 300;
+        // Hovers two tiles from the target, closing a fifth of the gap each tick.
+        distanceToCreature = 40f;
+        distanceMovementSpeed = 0.2f;
+        // One transfer light colour per PokeballAbstract.Type: Pokeball, Greatball, Masterball.
+        transferColor = new Color[] { new(1f, 0.25f, 0.25f), new(0.3f, 0.5f, 1f), new(0.75f, 0.3f, 1f) };
     }
 
     public override void Destroy()
