@@ -103,8 +103,9 @@ public class CaptureTests
         ball.StartStore(host.Slugcat());
         Assert.Equal(-1, ball.captureCounter);
 
-        ball.StartStore((Player)host.Spawn(MoreSlugcats.MoreSlugcatsEnums.CreatureTemplateType.SlugNPC, 4).realizedCreature);
-        Assert.Equal(ball.captureTicks, ball.captureCounter);
+        ball.ChangeMode(Weapon.Mode.Thrown);
+        ball.HitSomethingWithoutStopping(host.Spawn(MoreSlugcats.MoreSlugcatsEnums.CreatureTemplateType.SlugNPC, 4).realizedCreature, null, null);
+        Assert.Equal((ball.captureTicks, Weapon.Mode.Free), (ball.captureCounter, ball.mode));
     }
 
     [Fact]
@@ -196,7 +197,7 @@ public class CaptureTests
     }
 
     [Fact]
-    public void A_full_ball_opens_when_hit_by_a_weapon_or_explosion_deflected_or_slammed_into_the_ground()
+    public void A_full_ball_opens_when_hit_deflected_thrown_through_something_or_slammed_into_the_ground()
     {
         Pokeball Full()
         {
@@ -211,6 +212,7 @@ public class CaptureTests
             b => b.HitByExplosion(1f, null, 0),
             b => b.WeaponDeflect(default, new Vector2(1f, 0f), 5f),
             b => { b.ChangeMode(Weapon.Mode.Thrown); b.TerrainImpact(0, default, 15f, true); },
+            b => { b.ChangeMode(Weapon.Mode.Thrown); b.HitSomethingWithoutStopping(null, null, null); },
         };
         Assert.All(hits, hit =>
         {
