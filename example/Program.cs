@@ -20,7 +20,7 @@ for (int i = 0; i < boxes.Count; i++)
 
 var game = new RainWorldGame(rainWorld);
 game.world = new World(game, "SU_A01");
-game.session = new StoryGameSession(game, new SaveState());
+game.session = new StoryGameSession(new SaveState());
 var room = game.world.abstractRooms[0].RealizeRoom(game);
 var slugcat = (Player)Spawn(new AbstractCreature(game.world, StaticWorld.GetCreatureTemplate(CreatureTemplate.Type.Slugcat), null, new WorldCoordinate(0, 2, 0, -1), game.GetNewID()));
 var lizard = new AbstractCreature(game.world, StaticWorld.GetCreatureTemplate(CreatureTemplate.Type.GreenLizard), null, new WorldCoordinate(0, 6, 0, -1), game.GetNewID());

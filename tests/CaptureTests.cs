@@ -28,7 +28,7 @@ public class CaptureTests
         var lizard = host.Spawn(Type.GreenLizard, 6);
         lizard.realizedCreature.shortcutColor = new Color(0.2f, 0.9f, 0.3f);
         var ball = host.Ball();
-        host.game.cameras = [new RoomCamera(host.game, host.game.world.abstractRooms[1].RealizeRoom(host.game)) { followAbstractCreature = lizard }];
+        host.game.cameras = [new RoomCamera(host.game.world.abstractRooms[1].RealizeRoom(host.game)) { followAbstractCreature = lizard }];
 
         host.Throw(slugcat, ball);
         host.Run(10);
@@ -177,16 +177,19 @@ public class CaptureTests
     }
 
     [Fact]
-    public void A_caught_player_gets_its_swallowed_item_back()
+    public void A_caught_player_drops_the_slugcat_on_its_back_and_gets_its_swallowed_item_back()
     {
         var thrower = host.Slugcat();
         var player = (Player)host.Spawn(Type.Slugcat, 6).realizedCreature;
+        var pup = (Player)host.Spawn(MoreSlugcats.MoreSlugcatsEnums.CreatureTemplateType.SlugNPC, 6).realizedCreature;
+        (player.slugOnBack, pup.onBack) = (new Player.SlugOnBack { slugcat = pup }, player);
         var item = new AbstractPhysicalObject(host.game.world, AbstractPhysicalObject.AbstractObjectType.Rock, null, default, host.game.GetNewID());
         player.objectInStomach = item;
         var ball = host.Ball();
         host.Throw(thrower, ball);
         host.Run(500);
         Assert.Same(player.abstractCreature, ball.Abstr.storedCreature);
+        Assert.Equal((null, null), (player.slugOnBack, pup.onBack));
 
         host.Throw(thrower, ball, down: true);
         host.Run(100);
@@ -213,6 +216,7 @@ public class CaptureTests
             b => b.WeaponDeflect(default, new Vector2(1f, 0f), 5f),
             b => { b.ChangeMode(Weapon.Mode.Thrown); b.TerrainImpact(0, default, 15f, true); },
             b => { b.ChangeMode(Weapon.Mode.Thrown); b.HitSomethingWithoutStopping(null, null, null); },
+            b => { b.ChangeMode(Weapon.Mode.Thrown); b.HitSomething(new SharedPhysics.CollisionResult(host.Slugcat(), null), false); },
         };
         Assert.All(hits, hit =>
         {

@@ -25,7 +25,7 @@ internal sealed class Host
         game = new RainWorldGame(new RainWorld());
         game.rainWorld.OnModsInit();
         game.world = new World(game, "SU_A01", "SU_A02");
-        game.session = story ? new StoryGameSession(game, new SaveState()) : new ArenaGameSession(game);
+        game.session = story ? new StoryGameSession(new SaveState()) : new ArenaGameSession();
         room = game.world.abstractRooms[0].RealizeRoom(game);
     }
 

@@ -20,7 +20,7 @@ public class ItemTests
         var ball = host.Ball(type: PokeballAbstract.Type.Greatball);
         ball.rotation = ball.lastRotation = new Vector2(1f, 0f);
         host.room.darkness = 0.5f;
-        var camera = new RoomCamera(host.game, host.room) { pos = new Vector2(5f, 0f), currentPalette = { blackColor = new Color(0.2f, 0.2f, 0.2f) } };
+        var camera = new RoomCamera(host.room) { pos = new Vector2(5f, 0f), currentPalette = { blackColor = new Color(0.2f, 0.2f, 0.2f) } };
 
         camera.DrawUpdate(1f);
 
@@ -45,7 +45,7 @@ public class ItemTests
     {
         var light = new TransferLight(new Vector2(50f, 50f), Color.white);
         host.room.AddObject(light);
-        var camera = new RoomCamera(host.game, host.room);
+        var camera = new RoomCamera(host.room);
         host.room.Update();
         camera.DrawUpdate(1f);
         var sprite = camera.spriteLeasers.Single(s => s.drawableObject == light).sprites.Single();

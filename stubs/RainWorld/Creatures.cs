@@ -102,10 +102,8 @@ public class SocialMemory
 /// <summary>Saved as its parts joined by &lt;cB&gt;: "Dead" for a dead creature.</summary>
 public class CreatureState
 {
-    public AbstractCreature creature;
     public bool alive = true;
     public SocialMemory socialMemory = new();
-    public CreatureState(AbstractCreature creature) => this.creature = creature;
     public bool dead => !alive;
     protected virtual IEnumerable<string> SaveParts() => alive ? new string[0] : new[] { "Dead" };
     public override string ToString() => string.Join("<cB>", SaveParts());
@@ -115,7 +113,6 @@ public class CreatureState
 public class HealthState : CreatureState
 {
     public float health = 1f;
-    public HealthState(AbstractCreature creature) : base(creature) { }
     protected override IEnumerable<string> SaveParts() => base.SaveParts().Append("HP:" + health.ToString(CultureInfo.InvariantCulture));
 
     public override void LoadFromString(string[] parts)
@@ -130,15 +127,14 @@ public class PlayerState : CreatureState
 {
     public int playerNumber;
     public string swallowedItem;
-    public PlayerState(AbstractCreature creature, int playerNumber) : base(creature) => this.playerNumber = playerNumber;
+    public PlayerState(int playerNumber) => this.playerNumber = playerNumber;
 }
 
 public class AbstractCreatureAI
 {
     public World world;
-    public AbstractCreature parent;
     public ArtificialIntelligence RealAI;
-    public AbstractCreatureAI(World world, AbstractCreature parent) { this.world = world; this.parent = parent; }
+    public AbstractCreatureAI(World world) => this.world = world;
     public void NewWorld(World newWorld) => world = newWorld;
 }
 
@@ -180,9 +176,9 @@ public class AbstractCreature : AbstractPhysicalObject
         this.creatureTemplate = creatureTemplate;
         var type = creatureTemplate.type;
         state = type == CreatureTemplate.Type.Slugcat || type == MoreSlugcats.MoreSlugcatsEnums.CreatureTemplateType.SlugNPC
-            ? new PlayerState(this, 0) : new HealthState(this);
+            ? new PlayerState(0) : new HealthState();
         if (creatureTemplate.communityID == CreatureCommunities.CommunityID.Lizards)
-            abstractAI = new AbstractCreatureAI(world, this);
+            abstractAI = new AbstractCreatureAI(world);
     }
 
     public Creature realizedCreature => realizedObject as Creature;
@@ -252,7 +248,7 @@ public class Creature : PhysicalObject
 
 public class Player : Creature
 {
-    public enum ObjectGrabability { CantGrab, OneHand, BigOneHand, TwoHands, Drag }
+    public enum ObjectGrabability { CantGrab, OneHand }
 
     public AbstractPhysicalObject objectInStomach;
     public SlugOnBack slugOnBack;

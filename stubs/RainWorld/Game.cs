@@ -9,7 +9,7 @@ using UnityEngine;
 
 public class RainWorld
 {
-    public readonly Dictionary<string, FShader> Shaders = new() { ["Basic"] = new("Basic"), ["FlareBomb"] = new("FlareBomb") };
+    public readonly Dictionary<string, FShader> Shaders = new() { ["FlareBomb"] = new("FlareBomb") };
     public void OnModsInit() => On.RainWorld.Chain_OnModsInit(self => { })(this);
 }
 
@@ -41,21 +41,16 @@ public class RainWorldGame
 
 public class GameSession
 {
-    public RainWorldGame game;
     public CreatureCommunities creatureCommunities = new();
-    public GameSession(RainWorldGame game) => this.game = game;
 }
 
 public class StoryGameSession : GameSession
 {
     public SaveState saveState;
-    public StoryGameSession(RainWorldGame game, SaveState saveState) : base(game) => this.saveState = saveState;
+    public StoryGameSession(SaveState saveState) => this.saveState = saveState;
 }
 
-public class ArenaGameSession : GameSession
-{
-    public ArenaGameSession(RainWorldGame game) : base(game) { }
-}
+public class ArenaGameSession : GameSession { }
 
 public class DeathPersistentSaveData
 {
@@ -178,8 +173,7 @@ public class RoomSettings
 
         public Type type;
         public float amount;
-        public bool inherited;
-        public RoomEffect(Type type, float amount, bool inherited) { this.type = type; this.amount = amount; this.inherited = inherited; }
+        public RoomEffect(Type type, float amount, bool inherited) { this.type = type; this.amount = amount; }
     }
 }
 
@@ -212,7 +206,7 @@ public class Room
         this.game = game;
         this.world = world;
         this.abstractRoom = abstractRoom;
-        socialEventRecognizer = new SocialEventRecognizer(this);
+        socialEventRecognizer = new SocialEventRecognizer();
     }
 
     public void AddObject(UpdatableAndDeletable obj)
@@ -262,9 +256,7 @@ public class ScavengerTreasury : UpdatableAndDeletable
 
 public class SocialEventRecognizer
 {
-    public Room room;
     public readonly List<(PhysicalObject weapon, Creature thrower, Creature victim, bool hit)> weaponAttacks = new();
-    public SocialEventRecognizer(Room room) => this.room = room;
 
     public void WeaponAttack(PhysicalObject weapon, Creature thrower, Creature victim, bool hit) =>
         On.SocialEventRecognizer.Chain_WeaponAttack((self, w, t, v, h) => self.weaponAttacks.Add((w, t, v, h)))(this, weapon, thrower, victim, hit);
@@ -285,7 +277,6 @@ public interface IDrawable
 
 public class RoomCamera
 {
-    public RainWorldGame game;
     public Room room;
     public AbstractCreature followAbstractCreature;
     public Vector2 pos;
@@ -293,7 +284,7 @@ public class RoomCamera
     public readonly List<SpriteLeaser> spriteLeasers = new();
     private readonly Dictionary<string, FContainer> containers = new();
 
-    public RoomCamera(RainWorldGame game, Room room) { this.game = game; this.room = room; }
+    public RoomCamera(Room room) => this.room = room;
 
     public void MoveCamera(Room newRoom, int camPos) => room = newRoom;
 

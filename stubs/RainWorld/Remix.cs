@@ -109,9 +109,8 @@ namespace Menu.Remix.MixedUI
     {
         public enum BindController { AnyController }
 
-        public readonly Configurable<KeyCode> cfgEntry;
         public Color colorEdge = MenuColorEffect.rgbMediumGrey;
-        public OpKeyBinder(Configurable<KeyCode> config, Vector2 pos, Vector2 size, bool collisionCheck = true, BindController controllerNo = BindController.AnyController) : base(pos, size) => cfgEntry = config;
+        public OpKeyBinder(Configurable<KeyCode> config, Vector2 pos, Vector2 size, bool collisionCheck = true, BindController controllerNo = BindController.AnyController) : base(pos, size) { }
     }
 
     public class OpRect : UIelement
