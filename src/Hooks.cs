@@ -114,7 +114,7 @@ internal class Hooks
     /// </summary>
     private static SLOracleBehaviorHasMark.MiscItemType SLOracleBehaviorHasMarkTypeOfMiscItemHook(On.SLOracleBehaviorHasMark.orig_TypeOfMiscItem orig, SLOracleBehaviorHasMark self, PhysicalObject testItem)
     {
-        if (testItem?.abstractPhysicalObject is PokeballAbstract _)
+        if (testItem?.abstractPhysicalObject?.type == PokeballFisob.Pokeball)
         {
             return Enums.PokeballMoonReaction;
         }
@@ -185,7 +185,9 @@ internal class Hooks
         if (self.realizedObject == null && self.type == PokeballFisob.Pokeball && self is not PokeballAbstract)
         {
             var pokeballAbstract = new PokeballAbstract(self.world, self.pos, self.ID);
-            self.realizedObject = new Pokeball(pokeballAbstract, self.pos.Tile.ToVector2(), default);
+            // The ball's grade and catch stay on its own abstract, but the room's object is self,
+            // so self follows the ball and is what the game moves and saves.
+            self.realizedObject = new Pokeball(pokeballAbstract, self.pos.Tile.ToVector2(), default) { abstractPhysicalObject = self };
         }
         orig(self);
     }

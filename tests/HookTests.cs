@@ -59,6 +59,9 @@ public class HookTests
         string[] Said(PhysicalObject item) => new SLOracleBehaviorHasMark.MoonConversation(Conversation.ID.Moon_Misc_Item, moon, moon.TypeOfMiscItem(item)).events.Select(e => e.text).ToArray();
 
         Assert.Equal(new[] { "I'm not sure what this is, I have not seen it before..." }, Said(host.Ball()));
+        var plain = new AbstractPhysicalObject(host.game.world, PokeballFisob.Pokeball, null, default, host.game.GetNewID());
+        plain.Realize();
+        Assert.NotEmpty(Said(plain.realizedObject));
         Assert.Empty(Said(host.Spawn(CreatureTemplate.Type.Fly, 3).realizedCreature));
     }
 

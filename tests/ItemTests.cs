@@ -139,10 +139,14 @@ public class ItemTests
     [Fact]
     public void A_plain_abstract_object_of_the_ball_type_realizes_as_a_ball()
     {
-        var item = new AbstractPhysicalObject(host.game.world, new AbstractPhysicalObject.AbstractObjectType("Pokeball"), null, new WorldCoordinate(0, 3, 0, -1), host.game.GetNewID());
-        item.Realize();
+        var item = new AbstractPhysicalObject(host.game.world, new AbstractPhysicalObject.AbstractObjectType("Pokeball"), null, new WorldCoordinate(0, 3, 5, -1), host.game.GetNewID());
+        host.room.abstractRoom.AddEntity(item);
+        item.RealizeInRoom();
         var ball = Assert.IsType<Pokeball>(item.realizedObject);
         Assert.Equal(item.ID, ball.Abstr.ID);
+        // The object in the room follows the ball as it falls to the floor.
+        host.Run(40);
+        Assert.Equal(0, item.pos.y);
 
         var rock = new AbstractPhysicalObject(host.game.world, AbstractPhysicalObject.AbstractObjectType.Rock, null, default, host.game.GetNewID());
         rock.Realize();
