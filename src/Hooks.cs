@@ -87,13 +87,12 @@ internal class Hooks
     /// </summary>
     private static bool PlayerCanBeSwallowedHook(On.Player.orig_CanBeSwallowed orig, Player self, PhysicalObject testObj)
     {
-        var alwaysTrue = true;
-        var condition1 = orig(self, testObj);
+        var canBeSwallowed = orig(self, testObj);
         if (testObj is Pokeball pb && pb.acceptCounter < 0 && pb.captureCounter < 0)
         {
-            condition1 |= alwaysTrue;
+            canBeSwallowed = true;
         }
-        return condition1;
+        return canBeSwallowed;
     }
 
     private static void SLOracleBehaviorHasMarkMoonConversationAddEventsHook(On.SLOracleBehaviorHasMark.MoonConversation.orig_AddEvents orig, SLOracleBehaviorHasMark.MoonConversation self)
@@ -151,7 +150,7 @@ internal class Hooks
                 // stealing.
                 if (Options.stealPenalty?.Value == null || Options.stealPenalty.Value)
                     self.property.Add(obj);
-                (obj as PokeballAbstract).pokeballType = type;
+                obj.pokeballType = type;
                 room.abstractRoom.entities.Add(obj);
             }
             else Plugin.ME.Logger_p.LogWarning("ScavengerTreasuryCtorHook, Add Pokeball failed");
