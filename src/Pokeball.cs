@@ -505,17 +505,17 @@ sealed class Pokeball : Weapon
         }
 
         //Only if not tamed before
-        float num = CaptureChance();
+        float chance = CaptureChance();
         // This folds the chance around 0.5 so that uncertain catches wobble longest. 0.5 gives a
         // factor of 1 (the full max), and both 0.2 and 0.8 give 0.4. 0 or 1 gives the minimum.
         // Example: with min 100 and max 300 ticks, a chance of 0.3 gives 100 + 200 * 0.6 = 220
         // ticks, then jittered by ±20%.
-        if (num > 0.5f)
+        if (chance > 0.5f)
         {
-            num = Math.Abs(num - 1f);
+            chance = Math.Abs(chance - 1f);
         }
-        num *= 2f;
-        acceptCounter = (int)((acceptTicksMin + (acceptTicksMax - acceptTicksMin) * num) * Random.Range(0.8f, 1.2f));
+        chance *= 2f;
+        acceptCounter = (int)((acceptTicksMin + (acceptTicksMax - acceptTicksMin) * chance) * Random.Range(0.8f, 1.2f));
 
         if (Options.acceptAnimation?.Value == false)
         {
@@ -1144,7 +1144,7 @@ sealed class Pokeball : Weapon
         // The light stays dark until storedCounter passes pi. At 0.02 per tick, that is about 157
         // ticks after StoreCreature or the end of wobbling resets it. After that it pulses with
         // |sin|, one pulse every 157 ticks.
-        float value = (storedCounter < 3.14159274f)
+        float value = (storedCounter < Mathf.PI)
             ? 0f
             : Math.Abs((float)Math.Sin(storedCounter));
 
@@ -1191,14 +1191,14 @@ sealed class Pokeball : Weapon
         if (acceptCounter == -1)
         {
             //Result
-            float num = CaptureChance();
+            float chance = CaptureChance();
             if (Options.alwaysAccept?.Value == true)
             {
-                num = 1f;
+                chance = 1f;
             }
             // A capture chance of exactly 1 always succeeds, even in the rare case where
             // Random.value returns 1. Any lower chance fails when the roll is at or above it.
-            if (num != 1f && num <= Random.value)
+            if (chance != 1f && chance <= Random.value)
             {
                 // This call only goes through because acceptCounter is now -1 and captureCounter
                 // is below zero. Both guards in StartRestore pass at this point.
@@ -1227,21 +1227,21 @@ sealed class Pokeball : Weapon
         }
 
         //Flash on/off
-        float num2 = ((acceptCounter % 20 < 10) ? 0f : 1f);
+        float flash = ((acceptCounter % 20 < 10) ? 0f : 1f);
         if (storedLight != null)
         {
-            storedLight.setAlpha = num2 * 2f;
-            storedLight.setRad = num2 * 60f;
+            storedLight.setAlpha = flash * 2f;
+            storedLight.setRad = flash * 60f;
             storedLight.color = transferColor[(int)Abstr.pokeballType];
         }
         if (storedLED != null)
         {
-            storedLED.alpha = num2;
+            storedLED.alpha = flash;
             storedLED.color = transferColor[(int)Abstr.pokeballType];
         }
 
         //Wobble
-        bool dir = ((acceptCounter % 120 < 60) ? true : false);
+        bool dir = acceptCounter % 120 < 60;
         switch (acceptCounter % 60)
         {
             //Sound
