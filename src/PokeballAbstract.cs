@@ -65,8 +65,7 @@ namespace Pokéballs
             customData += ";" + creatureColor.r.ToString() + ";" + creatureColor.g.ToString() + ";" + creatureColor.b.ToString() +
                 ";" + shouldTame.ToString() + ";" + ((int)pokeballType).ToString();
             Plugin.ME.Logger_p.LogDebug("PokeballAbstract customData: " + customData);
-            string s = this.SaveToString(customData);
-            return s;
+            return this.SaveToString(customData);
         }
     }
 }

@@ -39,13 +39,11 @@ namespace Pokéballs
                 Plugin.ME.Logger_p.LogDebug("PokeballFisob.Parse parsed creature: " + abstractPokeball.storedCreature.ToString());
             }
 
-            SandboxUnlock? sandboxUnlock;
             if (unlock != null)
             {
-                sandboxUnlock = unlock;
                 // A sandbox unlock sets the grade from its registered data (0, 1 or 2), but a
                 // saved sixth field read later overrides it.
-                abstractPokeball.pokeballType = (PokeballAbstract.Type)sandboxUnlock.Data;
+                abstractPokeball.pokeballType = (PokeballAbstract.Type)unlock.Data;
             }
             // Older or shorter data without colour fields keeps the default white colour, tame
             // false and the current grade.
@@ -63,15 +61,15 @@ namespace Pokéballs
                 Plugin.ME.Logger_p.LogWarning("PokeballFisob.Parse failed parsing shouldTame value");
             }
 
-            int num = (int)abstractPokeball.pokeballType;
-            // On a failed parse, TryParse writes 0 into num, so the grade falls back to the basic
+            int type = (int)abstractPokeball.pokeballType;
+            // On a failed parse, TryParse writes 0 into type, so the grade falls back to the basic
             // ball and not to the current grade.
-            if (parsedData.Length < 6 || !int.TryParse(parsedData[5], out num))
+            if (parsedData.Length < 6 || !int.TryParse(parsedData[5], out type))
             {
                 Plugin.ME.Logger_p.LogWarning("PokeballFisob.Parse failed parsing pokeballType value");
             }
 
-            abstractPokeball.pokeballType = (PokeballAbstract.Type)num;
+            abstractPokeball.pokeballType = (PokeballAbstract.Type)type;
 
             return abstractPokeball;
         }
@@ -80,18 +78,18 @@ namespace Pokéballs
             // Expects creature type, ID, a third part and a state part split by "<cA>". An empty
             // string gives a type that is not found, so it returns null before any index past 0 is
             // read.
-            string[] array = Regex.Split(creatureString, "<cA>");
+            string[] parts = Regex.Split(creatureString, "<cA>");
 
-            CreatureTemplate.Type type = new(array[0], false);
+            CreatureTemplate.Type type = new(parts[0], false);
             if (type.Index == -1)
             {
-                Plugin.ME.Logger_p.LogWarning("PokeballFisob.AbstractCreatureFromString unknown creature: " + array[0] + " creature not spawning");
+                Plugin.ME.Logger_p.LogWarning("PokeballFisob.AbstractCreatureFromString unknown creature: " + parts[0] + " creature not spawning");
                 return null;
             }
 
-            string[] array2 = array[2].Split(new char[] { '.' });
+            string[] roomParts = parts[2].Split(new char[] { '.' });
 
-            EntityID entityID = EntityID.FromString(array[1]);
+            EntityID entityID = EntityID.FromString(parts[1]);
 
             AbstractCreature abstractCreature = new(world, StaticWorld.GetCreatureTemplate(type), null, pos, entityID);
 
@@ -99,10 +97,10 @@ namespace Pokéballs
             {
                 // State is loaded only when there is a world; custom flags are set only if the
                 // creature's room resolves.
-                abstractCreature.state.LoadFromString(Regex.Split(array[3], "<cB>"));
+                abstractCreature.state.LoadFromString(Regex.Split(parts[3], "<cB>"));
                 if (abstractCreature.Room == null)
                 {
-                    Plugin.ME.Logger_p.LogWarning("PokeballFisob.AbstractCreatureFromString spawn room does not exist: " + array2[0] + " ~ " + entityID.spawner.ToString());
+                    Plugin.ME.Logger_p.LogWarning("PokeballFisob.AbstractCreatureFromString spawn room does not exist: " + roomParts[0] + " ~ " + entityID.spawner.ToString());
                 }
                 else
                 {

@@ -9,11 +9,11 @@ namespace Pokéballs
         public override int Data(AbstractPhysicalObject apo)
         {
             // Anything that isn't a ball uses icon data 0, so it shows the basic ball sprite.
-            if (apo is not PokeballAbstract abstractPeb)
+            if (apo is not PokeballAbstract pokeballAbstract)
             {
                 return 0;
             }
-            return (int)abstractPeb.pokeballType;
+            return (int)pokeballAbstract.pokeballType;
         }
         public override Color SpriteColor(int data)
         {
